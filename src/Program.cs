@@ -103,12 +103,12 @@ namespace DownloaderXML
 
                             // записываем это в переменную
 
-                            naiti = naiti + xmlNode2.InnerText + "\n";
+                            naiti = naiti + xmlNode["Value"].InnerText + "\n";
 
 
                             // Если значение уже есть, то узнаем разницу между каждым днем
 
-                            if (Stavka != 0) { Stavka = Stavka - Convert.ToDouble(xmlNode2.InnerText); naiti = naiti + Math.Round(Stavka, 2).ToString(); }   else { Stavka = Convert.ToDouble(xmlNode2.InnerText); }
+                            if (Stavka != 0) { Stavka = Stavka - Convert.ToDouble(xmlNode["Value"].InnerText, new CultureInfo("ru-RU")); naiti = naiti + Math.Round(Stavka, 2).ToString(); }   else { Stavka = Convert.ToDouble(xmlNode["Value"].InnerText, new CultureInfo("ru-RU")); }
 
                         }               
 
@@ -137,6 +137,8 @@ namespace DownloaderXML
 
         static void Main(string[] args)
         {
+
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
 
             // Each call makes its own request and writes its own file.
             kursrate("R01235");
