@@ -68,13 +68,13 @@ namespace DownloaderXML
                 DateTime ed = DateTime.Now.Date.AddDays(-j);
                 // The fr-FR short date pattern gives dd/MM/yyyy, the form put into date_req1 and
                 // date_req2.
-                string data1 = ed.ToString("d", info);
-                string data2 = sd.ToString("d", info);
+                string data2 = ed.ToString("d", info);
+                string data1 = sd.ToString("d", info);
 
 
                 // сообщаем ссылку чтобы загрузить XMLку  :)
 
-                string url = "http://www.cbr.ru/scripts/XML_dynamic.asp?date_req1=" + data2 + "&date_req2=" + data1 + "&VAL_NM_RQ="+kurs;
+                string url = "http://www.cbr.ru/scripts/XML_dynamic.asp?date_req1=" + data1 + "&date_req2=" + data2 + "&VAL_NM_RQ="+kurs;
 
 
                 XmlDocument xmlDocument = new XmlDocument();
